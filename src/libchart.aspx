@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Library_libchart" ContentType="image/gif" %>
