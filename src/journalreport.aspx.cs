@@ -189,8 +189,7 @@ public class Library_journalreport : System.Web.UI.Page
             i++;
         }
   
-            // The header rows span 9 columns but this button row spans 8.
-            sb.Append("<tr><td colspan='8'>");
+            sb.Append("<tr><td colspan='9'>");
             // The Back button only clears the details pane and shows the subscription list again,
             // so the search does not run a second time.
             sb.Append("<input type='button' value='Back' class='buttonStyle' onclick=\"divDetails.innerHTML='';divSubscriptions.style.display='block';ResizeIFrame();\"/>&nbsp;");
