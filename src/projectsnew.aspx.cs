@@ -95,11 +95,11 @@ public partial class Library_projectsnew : System.Web.UI.Page
                 foreach (DataRow dr in dtProjects.Rows)
                 {
                     sbResult.Append("<tr align='left'>");
-                    sbResult.Append("<td title='" + dr["DepartmentId"].ToString() + "'>" + dr["ProjectName"].ToString() + "</td>");
+                    sbResult.Append("<td title='" + dr["DepartmentId"].ToString() + "'>" + HttpUtility.HtmlEncode(dr["ProjectName"].ToString()) + "</td>");
                     sbResult.Append("<td title='" + dr["GuideId"].ToString() + "'>" + dr["EmployeeName"].ToString() + "</td>");
                     submit = Convert.ToBoolean(dr["SubmitInLibrary"]);
                     sbResult.Append("<td title='" + dr["ReportFileExt"].ToString() + "' ><input type='checkbox' " + (submit ? "checked='checked' disabled='disabled'" : "") + @" title='" + dr["ProjectId"].ToString() + "'/></td>");
-                    sbResult.Append(@"<td><span class='spanLink' onclick=""_onEditClick(" + rowIndex + "," + dr["ProjectId"].ToString() + ",'" + dr["projecttype"].ToString() + "','" + dr["accno"].ToString() + @"')"">Edit</span></td>");
+                    sbResult.Append(@"<td><span class='spanLink' onclick=""_onEditClick(" + rowIndex + "," + dr["ProjectId"].ToString() + ",'" + dr["projecttype"].ToString() + "','" + HttpUtility.HtmlEncode(HttpUtility.JavaScriptStringEncode(dr["accno"].ToString())) + @"')"">Edit</span></td>");
                     sbResult.Append("</tr>");
                     rowIndex++;
                 }

@@ -117,7 +117,9 @@ def test_save_project_with_report_then_edit():
     assert sql("SELECT StudentId FROM ProjectStudents WHERE ProjectId = %d ORDER BY 1" % pid) == ["2", "3"]
     assert os.listdir(reports) == ["PR%d.pdf" % pid] and os.listdir(os.path.join(SITE, "TempPhotos")) == []
     upload("report.docx", b"doc")
-    assert projects("SaveProject", pid, "smart attendance", "%d-3," % pid, 1, 1, 1, 2024, ".docx", ".pdf", "P", "B7") == ""
+    assert projects("SaveProject", pid, "smart attendance & rfid", "%d-3," % pid, 1, 1, 1, 2024, ".docx", ".pdf", "P", "B'7") == ""
+    listed = projects("ShowData", 1, 1, 2024, "P").split("~")[0]
+    assert ">Smart Attendance &amp; Rfid</td>" in listed and "_onEditClick(2,%d,'P','B\\u00277')" % pid in listed, listed
     assert sql("SELECT StudentId FROM ProjectStudents WHERE ProjectId = %d" % pid) == ["3"]
     assert sql("SELECT ReportFileExt FROM Projects WHERE ProjectId = %d" % pid) == [".docx"]
     assert os.listdir(reports) == ["PR%d.docx" % pid]
