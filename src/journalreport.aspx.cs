@@ -70,17 +70,18 @@ public class Library_journalreport : System.Web.UI.Page
             }
             ddlPeriodicity.Attributes.Add("onchange", "_fillTitles()");
 
-            // Unlike the two lists above, this result is not checked for null, so a null table
-            // throws here.
             dt = objEmp.ShowEntryTypes('J');
-            row = dt.NewRow();
-            row["EntryCode"] = 0;
-            row["EntryDescription"] = "-Select-";
-            dt.Rows.InsertAt(row, 0);
-            ddlEntry.DataTextField = "EntryDescription";
-            ddlEntry.DataValueField = "EntryCode";
-            ddlEntry.DataSource = dt;
-            ddlEntry.DataBind();
+            if (dt != null)
+            {
+                row = dt.NewRow();
+                row["EntryCode"] = 0;
+                row["EntryDescription"] = "-Select-";
+                dt.Rows.InsertAt(row, 0);
+                ddlEntry.DataTextField = "EntryDescription";
+                ddlEntry.DataValueField = "EntryCode";
+                ddlEntry.DataSource = dt;
+                ddlEntry.DataBind();
+            }
             ddlEntry.Attributes.Add("onchange", "_fillTitles()");
         }
     }
