@@ -37,7 +37,7 @@ public partial class Library_libchart : System.Web.UI.Page
     {
         objEmp = new CAPEmpDAL();
         DataTable dt = objEmp.ShowYearwiseData(FromYear, ToYear, "YW");
-        int Rcnt = dt.Rows.Count;
+        int Rcnt = dt == null ? 0 : dt.Rows.Count;
         if (dt != null && Rcnt > 0)
         {
             int maxEnglish = Convert.ToInt32(dt.Compute("Max(NoofVolumes)", string.Empty));
@@ -101,6 +101,8 @@ public partial class Library_libchart : System.Web.UI.Page
             }
             Response.ContentType = "image/jpeg";
             bmp.Save(Response.OutputStream, ImageFormat.Jpeg);
+            gfx.Dispose();
+            bmp.Dispose();
 
         }
     }
@@ -124,7 +126,7 @@ public partial class Library_libchart : System.Web.UI.Page
 
         try
         {
-            int Cnt = _dtData.Rows.Count; //To get rows count
+            int Cnt = _dtData == null ? 0 : _dtData.Rows.Count; //To get rows count
             #region -do-
             if (_dtData != null && Cnt > 0)
             {
@@ -145,7 +147,7 @@ public partial class Library_libchart : System.Web.UI.Page
 
                     int BackGroundHeight = Height + XAxisHeightGap + FooterHeight + 75;
 
-                    int DetailsHeight = 500;
+                    int DetailsHeight = Math.Max(500, 100 + 20 * Cnt);
 
                     Bitmap bmp = new Bitmap(GrpWidth, BackGroundHeight + DetailsHeight);
                     Graphics gfx = Graphics.FromImage(bmp);
@@ -267,10 +269,14 @@ public partial class Library_libchart : System.Web.UI.Page
                     #endregion
 
                     bmp.Save(Response.OutputStream, ImageFormat.Gif);
+                    gfx.Dispose();
+                    bmp.Dispose();
                     #endregion
                 }
                 catch (Exception ex)
                 {
+                    Response.Clear();
+                    Response.StatusCode = 500;
                     Response.Write("Error:" + ex.Message);
                 }
             }
