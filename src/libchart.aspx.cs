@@ -40,7 +40,7 @@ public partial class Library_libchart : System.Web.UI.Page
         int Rcnt = dt == null ? 0 : dt.Rows.Count;
         if (dt != null && Rcnt > 0)
         {
-            int maxEnglish = Convert.ToInt32(dt.Compute("Max(NoofVolumes)", string.Empty));
+            int maxVolumes = Convert.ToInt32(dt.Compute("Max(NoofVolumes)", string.Empty));
 
             int Height = 700;
             int Width = 1200;
@@ -65,7 +65,7 @@ public partial class Library_libchart : System.Web.UI.Page
                 fResult = fResult + GraphWidth;
             }
             int fPcntPosY = 100;
-            int fPcntPos = maxEnglish / 7;
+            int fPcntPos = maxVolumes / 7;
 
             fResult = GraphWidth;
             fYvalue = fBottomY;
@@ -77,7 +77,7 @@ public partial class Library_libchart : System.Web.UI.Page
             foreach (DataRow dr in dt.Rows)
             {
                 fHeightVal = Convert.ToDouble(dr["NoOfTitles"]);
-                fDenominator = fHeightVal / Convert.ToDouble(maxEnglish);
+                fDenominator = fHeightVal / Convert.ToDouble(maxVolumes);
 
                 fNumerator = Convert.ToDouble((Height - fPcntPosY));
 
@@ -87,7 +87,7 @@ public partial class Library_libchart : System.Web.UI.Page
                 gfx.DrawString(fHeightVal.ToString(), font, Brushes.Red, fResult - 10, fYvalue - 15);
 
                 fHeightVal = Convert.ToDouble(dr["NoOfVolumes"]);
-                fDenominator = fHeightVal / Convert.ToDouble(maxEnglish);
+                fDenominator = fHeightVal / Convert.ToDouble(maxVolumes);
 
                 fNumerator = Convert.ToDouble((Height - fPcntPosY));
 
@@ -143,7 +143,7 @@ public partial class Library_libchart : System.Web.UI.Page
                     int FooterHeight = 50;
                     int GrpWidth = ((BarWidth + 5) * 2 + OffSet) * _dtData.Rows.Count + OffSet;
 
-                    int maxEnglish = 0;
+                    int maxVolumes = 0;
 
                     int BackGroundHeight = Height + XAxisHeightGap + FooterHeight + 75;
 
@@ -166,8 +166,8 @@ public partial class Library_libchart : System.Web.UI.Page
 
                     #endregion
 
-                    maxEnglish = Convert.ToInt32(_dtData.Compute("Max(NoOfVolumes)", string.Empty));
-                    maxEnglish = (maxEnglish == 0 ? 10 : maxEnglish);
+                    maxVolumes = Convert.ToInt32(_dtData.Compute("Max(NoOfVolumes)", string.Empty));
+                    maxVolumes = (maxVolumes == 0 ? 10 : maxVolumes);
 
                     int StartPos = OffSet; 
                     double iHeightVal;
@@ -228,7 +228,7 @@ public partial class Library_libchart : System.Web.UI.Page
 
                         //No of Titles
                         iHeightVal = Convert.ToDouble(dr["NoOfTitles"]);
-                        double fDenominator = iHeightVal / Convert.ToDouble(maxEnglish);
+                        double fDenominator = iHeightVal / Convert.ToDouble(maxVolumes);
                         double fNumerator = Convert.ToDouble(Height - MarginBottom);
                         int fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
 
@@ -238,7 +238,7 @@ public partial class Library_libchart : System.Web.UI.Page
                         StartPos = StartPos + BarWidth + 5; 
                         iHeightVal = Convert.ToDouble(dr["NoOfVolumes"]);
 
-                        fDenominator = iHeightVal / Convert.ToDouble(maxEnglish);
+                        fDenominator = iHeightVal / Convert.ToDouble(maxVolumes);
                         fNumerator = Convert.ToDouble(Height - MarginBottom);
                         fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
 
