@@ -117,7 +117,7 @@ public partial class Library_libchart : System.Web.UI.Page
     private void DrawDepartmentChart()
     {
         objEmp = new CAPEmpDAL();
-        DataTable dt = objEmp.ShowDepartmentwisewiseData();
+        DataTable dt = objEmp.ShowDepartmentwiseData();
         DrawChart("DW", dt);
     }
 

@@ -44,7 +44,7 @@ namespace NsCAPDAL
                 "FROM Books WHERE PurchaseYear BETWEEN @p0 AND @p1 GROUP BY PurchaseYear ORDER BY PurchaseYear", fromYear, toYear);
         }
 
-        public DataTable ShowDepartmentwisewiseData()
+        public DataTable ShowDepartmentwiseData()
         {
             return Db.Table("SELECT d.DepartmentName AS XAxisCaption, COUNT(DISTINCT b.Title) AS NoOfTitles, COUNT(*) AS NoOfVolumes " +
                 "FROM Books b JOIN Departments d ON d.DepartmentId = b.DepartmentId GROUP BY d.DepartmentId ORDER BY d.DepartmentName");
