@@ -77,9 +77,9 @@ public partial class Library_libchart : System.Web.UI.Page
             foreach (DataRow dr in dt.Rows)
             {
                 fHeightVal = Convert.ToDouble(dr["NoOfTitles"]);
-                fDenominator = fHeightVal / Convert.ToDouble(maxVolumes);
+                fDenominator = fHeightVal / maxVolumes;
 
-                fNumerator = Convert.ToDouble((Height - fPcntPosY));
+                fNumerator = Height - fPcntPosY;
 
                 fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
                 fYvalue = fBottomY - fValueToEnter;
@@ -87,9 +87,9 @@ public partial class Library_libchart : System.Web.UI.Page
                 gfx.DrawString(fHeightVal.ToString(), font, Brushes.Red, fResult - 10, fYvalue - 15);
 
                 fHeightVal = Convert.ToDouble(dr["NoOfVolumes"]);
-                fDenominator = fHeightVal / Convert.ToDouble(maxVolumes);
+                fDenominator = fHeightVal / maxVolumes;
 
-                fNumerator = Convert.ToDouble((Height - fPcntPosY));
+                fNumerator = Height - fPcntPosY;
 
                 fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
                 fYvalue = fBottomY - fValueToEnter;
@@ -228,8 +228,8 @@ public partial class Library_libchart : System.Web.UI.Page
 
                         //No of Titles
                         iHeightVal = Convert.ToDouble(dr["NoOfTitles"]);
-                        double fDenominator = iHeightVal / Convert.ToDouble(maxVolumes);
-                        double fNumerator = Convert.ToDouble(Height - MarginBottom);
+                        double fDenominator = iHeightVal / maxVolumes;
+                        double fNumerator = Height - MarginBottom;
                         int fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
 
                         gfx.FillRectangle(drawBrush, StartPos, Height - fValueToEnter, BarWidth, fValueToEnter);
@@ -238,8 +238,8 @@ public partial class Library_libchart : System.Web.UI.Page
                         StartPos = StartPos + BarWidth + 5; 
                         iHeightVal = Convert.ToDouble(dr["NoOfVolumes"]);
 
-                        fDenominator = iHeightVal / Convert.ToDouble(maxVolumes);
-                        fNumerator = Convert.ToDouble(Height - MarginBottom);
+                        fDenominator = iHeightVal / maxVolumes;
+                        fNumerator = Height - MarginBottom;
                         fValueToEnter = Convert.ToInt32(fDenominator * fNumerator);
 
                         gfx.FillRectangle(Brushes.Blue, StartPos, Height - fValueToEnter, BarWidth, fValueToEnter);
